@@ -39,12 +39,12 @@ namespace Qualevex.Component
 
         /// <summary>
         /// Builds T with the name, logname and cfgname in args, then runs it for as long as the
-        /// process lives.
+        /// process lives. Throws when it can't be initialized.
         /// </summary>
         public static void main<T>(List<string> args) where T : Component
         {
             T component = (T)Activator.CreateInstance(typeof(T), args[0], args[1], args[2]);
-            if (component.initialize() == false) return;
+            if (component.initialize() == false) throw (new Exception(args[0] + " failed to initialize"));
             while (true)
             {
                 component.task_loop();

@@ -18,8 +18,8 @@ namespace RFAAOC
         [STAThread]
         static void Main(string[] args)
         {
-            // Any exception is swallowed, including a config load failure from the constructor, so
-            // the process exits with no message.
+            // Any exception, such as a config load failure from the constructor, is written to
+            // stderr and the process exits with status 1.
             try
             {
                 List<String> arglist = new List<string>(args); //puts input arguments (passed in from batch file) into argslist.
@@ -28,9 +28,10 @@ namespace RFAAOC
                 // its name, logname and cfgname constructor.
                 Component.main<RFAAOC>(arglist); //Runs the RFAAOC component.
             }
-            catch (Exception)
+            catch (Exception e)
             { 
-
+                Console.Error.WriteLine(e.GetBaseException().Message);
+                Environment.ExitCode = 1;
             }
         }
     }

@@ -32,9 +32,7 @@ namespace RFAAOC.Tests
         /// </summary>
         static Thread start(string name, string cfg)
         {
-            string cfgname = Path.Combine(_dir, name + ".cfg");
-            File.WriteAllText(cfgname, cfg);
-            File.Delete(log_of(name));
+            string cfgname = write_cfg(name, cfg);
             Thread main = new Thread(() => Assembly.Load("RFAAOC").EntryPoint.Invoke(null, new object[] { new[] { name, log_of(name), cfgname } }));
             main.IsBackground = true;
             main.Start();
@@ -42,6 +40,14 @@ namespace RFAAOC.Tests
         }
 
         static string log_of(string name) { return Path.Combine(_dir, name + ".log"); }
+
+        static string write_cfg(string name, string cfg)
+        {
+            string cfgname = Path.Combine(_dir, name + ".cfg");
+            File.WriteAllText(cfgname, cfg);
+            File.Delete(log_of(name));
+            return cfgname;
+        }
 
         static RFAAOIF caller(int port)
         {
@@ -89,9 +95,13 @@ namespace RFAAOC.Tests
         [Theory]
         [InlineData("rfaaoc_no_rfnet_ip", "PORT=19730\n", "missing cfg entry(s) for RFNET_IP")]
         [InlineData("rfaaoc_no_port", "RFNET_IP=127.0.0.1\n", "missing cfg entry(s) for PORT")]
-        public void a_cfg_missing_an_entry_serves_nothing(string name, string cfg, string logged)
+        [InlineData("rfaaoc_port_in_use", "PORT=19720\nRFNET_IP=127.0.0.1\n", "failed to open tcp channel on port 19720")]
+        public void a_failed_start_serves_nothing_and_exits_with_1(string name, string cfg, string logged)
         {
-            Assert.True(start(name, cfg).Join(10000));
+            string args = name + " " + log_of(name) + " " + write_cfg(name, cfg);
+            Process rfaaoc = Process.Start(new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RFAAOC.exe") + " " + args) { UseShellExecute = false });
+            Assert.True(rfaaoc.WaitForExit(10000));
+            Assert.Equal(1, rfaaoc.ExitCode);
             Assert.Contains(logged, File.ReadAllText(log_of(name)));
             Assert.False(caller(19730).initialize(name));
         }
