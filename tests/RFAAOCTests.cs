@@ -30,13 +30,12 @@ namespace RFAAOC.Tests
         /// <summary>
         /// Runs RFAAOC's own entry point on a background thread with a cfg of the test's own.
         /// </summary>
-        static Thread start(string name, string cfg)
+        static void start(string name, string cfg)
         {
             string cfgname = write_cfg(name, cfg);
             Thread main = new Thread(() => Assembly.Load("RFAAOC").EntryPoint.Invoke(null, new object[] { new[] { name, log_of(name), cfgname } }));
             main.IsBackground = true;
             main.Start();
-            return main;
         }
 
         static string log_of(string name) { return Path.Combine(_dir, name + ".log"); }
