@@ -79,14 +79,14 @@ namespace RFAAOC
             if (result == 0)
             {
                 string err = "";
-                const string strip_ip_entry = "RFNET_IP";
-                if (_cfg_file.GetConfigVal(strip_ip_entry, ref temp))
+                const string rfnet_ip_entry = "RFNET_IP";
+                if (_cfg_file.GetConfigVal(rfnet_ip_entry, ref temp))
                 {
                     _rapidfire_ipaddr = temp;
                 }
                 else
                 {
-                    err += strip_ip_entry;
+                    err += rfnet_ip_entry;
                 }
               
                 if (err != "")
